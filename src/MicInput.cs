@@ -85,7 +85,7 @@ public class MicInput : MonoBehaviour
     {
         StopMicrophone();
     }
-    void OnDestory()
+    void OnDestroy()
     {
         StopMicrophone();
     }
