@@ -18,6 +18,7 @@ public class GameTests
     static GameManager Game => GameManager.Instance;
     static SliderController Meter => Object.FindObjectsOfType<SliderController>()[0];
     static Grass[] Field => Object.FindObjectsOfType<Grass>();
+    static Transform Face(Grass grass) => grass.transform.GetChild(0).GetChild(0);
 
     static void Load(int scene)
     {
@@ -158,7 +159,7 @@ public class GameTests
         Grass grass = Field[0];
         GrassManager owner = grass.owner;
         float start = grass.scale;
-        Transform face = grass.transform.GetChild(0).GetChild(0);
+        Transform face = Face(grass);
         Assert.Equal(5, Field.Length);
         Assert.Contains(face.GetComponent<SpriteRenderer>().sprite, owner.growingExpressions);
         Vector3 bob = face.localPosition;
@@ -175,7 +176,7 @@ public class GameTests
 
         Game.SetGrassState(GameManager.GrassState.Panic);
         Run(4);
-        Assert.All(Field, g => Assert.Contains(g.transform.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>().sprite, owner.panicExpressions));
+        Assert.All(Field, g => Assert.Contains(Face(g).GetComponent<SpriteRenderer>().sprite, owner.panicExpressions));
         Assert.Equal(0f, face.localPosition.y);
         Assert.NotEqual(0f, face.localPosition.x);
     }
@@ -299,7 +300,7 @@ public class GameTests
     {
         Load(1);
         Run(Frame);
-        Transform face = Field[0].transform.GetChild(0).GetChild(0);
+        Transform face = Face(Field[0]);
         Vector3 toCamera = Camera.main.transform.position - face.position;
         Assert.Equal(toCamera / toCamera.magnitude, face.rotation * new Vector3(0, 0, 1));
     }

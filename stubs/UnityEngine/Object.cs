@@ -74,7 +74,7 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             foreach (Component c in m_Components)
-                if (c is T t && c) return t;
+                if (c is T t) return t;
             return default;
         }
 
@@ -208,16 +208,22 @@ namespace UnityEngine
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.rotation = rotation.Value;
             foreach (var pair in map)
-                if (pair.Key is Component source && !(source is Transform))
-                    for (Type t = source.GetType(); t != typeof(Component); t = t.BaseType)
-                        foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        {
-                            object value = f.GetValue(source);
-                            if (value is Object o && map.TryGetValue(o, out Object mapped)) value = mapped;
-                            f.SetValue(pair.Value, value);
-                        }
+                if (pair.Key is Component source && !(source is Transform)) CopyFields(source, pair.Value, map);
             foreach (Component c in made) Added(c);
             return copy;
+        }
+
+        // Copies the fields a component class declares, pointing references into the copied
+        // hierarchy at the copies.
+        static void CopyFields(Component source, Object target, Dictionary<Object, Object> map)
+        {
+            for (Type t = source.GetType(); t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = f.GetValue(source);
+                    if (value is Object o && map.TryGetValue(o, out Object mapped)) value = mapped;
+                    f.SetValue(target, value);
+                }
         }
 
         static GameObject Copy(GameObject source, Transform parent, Dictionary<Object, Object> map, List<Component> made)
