@@ -107,8 +107,8 @@ public class GenericPredatorScript : MonoBehaviour
         // Sorted once by distance from the spawn point. The order is not re-evaluated as the
         // predator moves.
         grassTargets = _grass.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToList();
-        SetNextTarget(target);
         myState = predatorState.following;
+        SetNextTarget(target);
         _enterScreenDistance = Vector3.Distance(transform.position, nextTarget);
     }
 

@@ -43,6 +43,7 @@ public class MicInput : MonoBehaviour
     void StopMicrophone()
     {
         Microphone.End(_device);
+        _device = null;
     }
 
     float LevelMax()
@@ -58,12 +59,12 @@ public class MicInput : MonoBehaviour
         ArrayList sortedVolumeList = new ArrayList();
         foreach (float sample in waveData)
         {
-            sortedVolumeList.Add(sample*2);
+            sortedVolumeList.Add(Mathf.Abs(sample)*2);
         }
         sortedVolumeList.Sort();
 
-        // Median of the doubled samples, scaled by signalScale. E.g. a median sample of 0.1 with
-        // scale 1.5 gives 0.3.
+        // Median of the doubled sample magnitudes, scaled by signalScale. E.g. a median magnitude of
+        // 0.1 with scale 1.5 gives 0.3.
         float removeZeroMedian = (float)sortedVolumeList[_sampleWindow / 2];
 
         return removeZeroMedian * signalScale;

@@ -102,6 +102,11 @@ public class GameTests
         Meter.micSensitivitySlider.value = 3;
         Run(Frame, 0.1f);
         Assert.Equal(0.6f, MicInput.MicLoudness, 4);
+
+        // A wave swings both ways: its loudness is the magnitude, not the signed value.
+        Microphone.Feed(Enumerable.Range(0, 300).Select(i => i % 3 == 0 ? 0.1f : -0.1f).ToArray());
+        Engine.Step(Frame);
+        Assert.Equal(0.6f, MicInput.MicLoudness, 4);
     }
 
     [Fact]

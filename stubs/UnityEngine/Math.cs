@@ -123,6 +123,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public static float Min(float a, float b) => Math.Min(a, b);
+        public static float Abs(float f) => Math.Abs(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Sin(float f) => (float)Math.Sin(f);
