@@ -90,7 +90,7 @@ public class GrassManager : MonoBehaviour
     {
         // The sprite list for the current state must not be empty.
         return Systems.GameManager.Instance.CurrentGrassState != Systems.GameManager.GrassState.Panic ?
-            growingExpressions[(UnityEngine.Random.Range(0, growingExpressions.Count))]
-            : panicExpressions[(UnityEngine.Random.Range(0, panicExpressions.Count))];
+            growingExpressions[UnityEngine.Random.Range(0, growingExpressions.Count)]
+            : panicExpressions[UnityEngine.Random.Range(0, panicExpressions.Count)];
     }
 }

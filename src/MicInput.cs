@@ -65,9 +65,9 @@ public class MicInput : MonoBehaviour
 
         // Median of the doubled sample magnitudes, scaled by signalScale. E.g. a median magnitude of
         // 0.1 with scale 1.5 gives 0.3.
-        float removeZeroMedian = (float)sortedVolumeList[_sampleWindow / 2];
+        float median = (float)sortedVolumeList[_sampleWindow / 2];
 
-        return removeZeroMedian * signalScale;
+        return median * signalScale;
     }
 
     void Update()

@@ -56,10 +56,10 @@ public class Movement : MonoBehaviour
     private void RandomRotate()
     {
 
-        float r1 = UnityEngine.Random.Range(-rotationRandomizer.x, rotationRandomizer.x);
+        float tiltX = UnityEngine.Random.Range(-rotationRandomizer.x, rotationRandomizer.x);
         // The z tilt alternates sign on each call, so the walk rocks side to side.
-        float r3 = (switching ? -1 : 1) * UnityEngine.Random.Range(rotationRandomizer.z * 0.75f, rotationRandomizer.z);
-        transform.GetChild(0).localEulerAngles = new Vector3(r1, UnityEngine.Random.Range(-rotationRandomizer.y, rotationRandomizer.y), r3);
+        float tiltZ = (switching ? -1 : 1) * UnityEngine.Random.Range(rotationRandomizer.z * 0.75f, rotationRandomizer.z);
+        transform.GetChild(0).localEulerAngles = new Vector3(tiltX, UnityEngine.Random.Range(-rotationRandomizer.y, rotationRandomizer.y), tiltZ);
         switching = !switching;
     }
 }
