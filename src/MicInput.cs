@@ -48,7 +48,6 @@ public class MicInput : MonoBehaviour
 
     float LevelMax()
     {
-        float levelMax = 0;
         float[] waveData = new float[_sampleWindow];
         // Reads the 128 samples ending one before the write position. Returns 0 while fewer
         // samples have been recorded.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Systems;
 using UnityEngine;
 
 namespace Utils
